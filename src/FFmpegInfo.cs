@@ -120,7 +120,9 @@ namespace Video_Container_Changer
             try
             {
                 // 8 is the length of "built on"; the 12 characters after it are taken, and fewer
-                // remaining throws and returns "".
+                // remaining throws and returns "". A banner without "built on" has no date.
+                if (FFmpegInfoFilter.IndexOf("built on") < 0)
+                    return "";
                 String date = FFmpegInfoFilter.Substring(FFmpegInfoFilter.IndexOf("built on") + 8, 12);
                 System.Console.WriteLine(date);
                 return date;

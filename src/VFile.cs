@@ -111,10 +111,10 @@ namespace Video_Container_Changer
                 inputFile = input;
                 size = ss;
                 info = new VideoFile(inputFile);
-                // The folder keeps its trailing backslash. A name with no backslash gives an empty
-                // folder, since -1 + 1 is 0. The output folder starts out equal to the input
-                // folder.
-                opath = path = inputFile.Substring(0, inputFile.LastIndexOf('\\') + 1); 
+                // The folder keeps its trailing separator ('\' on Windows, '/' under Mono). A name
+                // with no separator gives an empty folder, since -1 + 1 is 0. The output folder
+                // starts out equal to the input folder.
+                opath = path = inputFile.Substring(0, inputFile.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1); 
                 // The output name starts as the input name without its extension.
                 ofilename = ifilename = System.IO.Path.GetFileNameWithoutExtension(inputFile);
             }
