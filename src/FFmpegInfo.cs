@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Diagnostics;
+using System.Threading.Tasks;
 
 namespace Video_Container_Changer
 {
@@ -31,8 +32,10 @@ namespace Video_Container_Changer
                 Process Process = Process.Start(ProcessInfo);
 
                 // ffmpeg prints its banner to standard error, so both streams are joined to catch
-                // the version text wherever it appears.
-                ffmpegoutput = Process.StandardError.ReadToEnd() + Process.StandardOutput.ReadToEnd();
+                // the version text wherever it appears. Standard output is read alongside, so a long
+                // output cannot fill its pipe and stall ffmpeg while standard error is read.
+                Task<String> output = Process.StandardOutput.ReadToEndAsync();
+                ffmpegoutput = Process.StandardError.ReadToEnd() + output.Result;
 
                 Process.Close();
             }
@@ -59,7 +62,9 @@ namespace Video_Container_Changer
             {
                 Process SubProcess = Process.Start(SubProcessInfo);
 
-                // Only standard output is kept; the encoder flags are parsed from it alone.
+                // Only standard output is kept; the encoder flags are parsed from it alone. Standard
+                // error is still drained, so a long banner cannot fill its pipe and stall ffmpeg.
+                SubProcess.BeginErrorReadLine();
                 sub_ffmpegoutput = SubProcess.StandardOutput.ReadToEnd();
 
                 SubProcess.Close();
@@ -137,7 +142,7 @@ namespace Video_Container_Changer
         {
             try
             {
-                return FFmpegInfoFilter.Substring(FFmpegInfoFilter.IndexOf("ffmpeg version") + 14, FFmpegInfoFilter.IndexOf("Copyright") - 15);
+                return FFmpegInfoFilter.Substring(FFmpegInfoFilter.IndexOf("ffmpeg version") + 14, FFmpegInfoFilter.IndexOf("Copyright") - FFmpegInfoFilter.IndexOf("ffmpeg version") - 15);
             }
             catch (Exception ex)
             {

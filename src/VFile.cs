@@ -460,7 +460,8 @@ namespace Video_Container_Changer
                 if (start_Du.TotalSeconds == 0 && (end_Du.TotalSeconds == 0 || end_Du == Info.Duration || end_Du == Transcode.ALLMaxTime))
                     return "";
                 else
-                    return " -ss " + start_Du.ToString() + " -t " + (end_Du - start_Du).ToString() + " ";
+                    // An end left at zero keeps the rest of the file, so only the start is given.
+                    return " -ss " + start_Du.ToString() + (end_Du.TotalSeconds == 0 ? "" : " -t " + (end_Du - start_Du).ToString()) + " ";
             }
         }
 

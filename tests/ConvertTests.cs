@@ -43,6 +43,15 @@ public class ConvertTests
             Assert.InRange(output.Duration.TotalSeconds, 1.5, 2.5);
             Assert.Equal("h264", output.VideoFormat);
             Assert.Equal("", output.AudioFormat);
+
+            // An end left at zero keeps the rest of the file after the start.
+            SaveSetting.OverWriteFile = "True";
+            window.txtStart.Text = "00:00:02";
+            window.txtEnd.Text = "00:00:00";
+            window.ApplyToHighlighted();
+            window.ConvertFile(f);
+            Assert.Equal("Done", f.Status);
+            Assert.InRange(new VideoFile(f.Output).Duration.TotalSeconds, 1.5, 2.5);
         }
     }
 

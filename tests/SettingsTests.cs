@@ -1,5 +1,6 @@
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 using Video_Container_Changer;
 using Xunit;
 
@@ -64,6 +65,12 @@ public class SettingsTests
         Assert.Equal("", info.FFmpegGetDate());
         Assert.Equal(info.FFmpegInfoFilter.Contains("h264_changesps"), info.H264LevelChange());
         Assert.True(info.supp_enc_AAC && info.supp_enc_AC3 && info.supp_enc_EAC3 && info.supp_enc_MP3);
+
+        // Output far longer than a pipe holds, on the stream that is not read first, must not
+        // stall ffmpeg: the full help on standard output, a time stamp per frame on standard error.
+        Assert.True(Task.Run(() => info.RunProcess("-h full")).Wait(60000));
+        Assert.Contains("AVCodecContext AVOptions", info.FFmpegInfoFilter);
+        Assert.True(Task.Run(() => info.SubProcess("-debug_ts -f lavfi -i testsrc=duration=10 -f null -")).Wait(60000));
     }
 
     [Fact]
