@@ -18,7 +18,6 @@ namespace Video_Container_Changer
         int a_bit;
         string status;
         string log;
-        string ffEx; // ffmpeg extra Settings
         string command;
         bool succ;
         bool selected;
@@ -367,16 +366,15 @@ namespace Video_Container_Changer
             {
                 // The -fs value is the whole-number limit from SizeLimit, so the output is capped
                 // at that many bytes.
-                ffEx = " -fs " + (long)this.SizeLimit;
-                return ffEx;
+                return " -fs " + this.SizeLimit;
             }
         }
 
         public double SizelimitPer
         {
             get { return sizelimitPer; }
-            // Scales the given percentage by 10485.77 (1048576 / 100), so the getter never returns
-            // the value that was set. For example, setting 50 stores 524288.5.
+            // Scales the given percentage by 10485.77 (about 1048576 / 100), so the getter never
+            // returns the value that was set. For example, setting 50 stores 524288.5.
             set { sizelimitPer = value * 10485.77; }
         }
         public long SizeLimit
